@@ -1,0 +1,67 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using ImageProcessLibrary;
+using Newtonsoft.Json;
+using PrintLibrary;
+
+namespace Example
+{
+    /// <summary>
+    /// The libraries' short example: one subcommand per library.
+    /// </summary>
+    public static class Program
+    {
+        private const string Usage =
+            "usage: resize IN OUT WIDTH HEIGHT [stretch]\n" +
+            "       print FILE PRINTER [PAPER [COPIES [BORDER_JSON [MARGIN_JSON]]]]";
+
+        public static int Main(string[] args)
+        {
+            try
+            {
+                switch (args.Length > 0 ? args[0] : "")
+                {
+                    case "resize" when args.Length >= 5:
+                        Resize(args);
+                        return 0;
+                    case "print" when args.Length >= 3:
+                        Print(args);
+                        return 0;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                return 1;
+            }
+            Console.WriteLine(Usage);
+            return 2;
+        }
+
+        private static string Arg(string[] args, int index)
+        {
+            return args.Length > index ? args[index] : null;
+        }
+
+        private static void Resize(string[] args)
+        {
+            using (var image = Image.FromFile(args[1]))
+            using (var resized = new ImageProcessor().Resize(image, int.Parse(args[3]), int.Parse(args[4]), Arg(args, 5) != "stretch"))
+            {
+                resized.Save(args[2], ImageFormat.Png);
+                Console.WriteLine("{0}x{1}", resized.Width, resized.Height);
+            }
+        }
+
+        private static void Print(string[] args)
+        {
+            var printer = new ImagePrinter();
+            printer.PrintStarted += e => Console.WriteLine("PrintStarted");
+            printer.PrintEnded += e => Console.WriteLine("PrintEnded");
+            var border = Arg(args, 5) == null ? null : JsonConvert.DeserializeObject<PrintBorder>(args[5]);
+            var margin = Arg(args, 6) == null ? null : JsonConvert.DeserializeObject<PrintMargin>(args[6]);
+            printer.PrintFile(args[1], args[2], Arg(args, 3), Arg(args, 4) == null ? 1 : int.Parse(args[4]), border, margin);
+        }
+    }
+}
