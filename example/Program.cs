@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using ImageProcessLibrary;
 using Newtonsoft.Json;
 using PrintLibrary;
+using SocketLibrary;
 
 namespace Example
 {
@@ -14,7 +15,8 @@ namespace Example
     {
         private const string Usage =
             "usage: resize IN OUT WIDTH HEIGHT [stretch]\n" +
-            "       print FILE PRINTER [PAPER [COPIES [BORDER_JSON [MARGIN_JSON]]]]";
+            "       print FILE PRINTER [PAPER [COPIES [BORDER_JSON [MARGIN_JSON]]]]\n" +
+            "       socket PORT [FILE LENGTH]";
 
         public static int Main(string[] args)
         {
@@ -27,6 +29,9 @@ namespace Example
                         return 0;
                     case "print" when args.Length >= 3:
                         Print(args);
+                        return 0;
+                    case "socket" when args.Length >= 2:
+                        Socket(args);
                         return 0;
                 }
             }
@@ -62,6 +67,31 @@ namespace Example
             var border = Arg(args, 5) == null ? null : JsonConvert.DeserializeObject<PrintBorder>(args[5]);
             var margin = Arg(args, 6) == null ? null : JsonConvert.DeserializeObject<PrintMargin>(args[6]);
             printer.PrintFile(args[1], args[2], Arg(args, 3), Arg(args, 4) == null ? 1 : int.Parse(args[4]), border, margin);
+        }
+
+        /// <summary>
+        /// Echoes each text message to every client until Enter or the end of standard input.
+        /// </summary>
+        private static void Socket(string[] args)
+        {
+            var server = new SocketFacade();
+            server.ClientConnected += e => Console.WriteLine("ClientConnected " + e.RemoteEndPoint);
+            server.ClientClosed += e => Console.WriteLine("ClientClosed " + e.RemoteEndPoint);
+            server.MessageReceived += e =>
+            {
+                Console.WriteLine("MessageReceived " + e.Message);
+                server.SendMessage(e.Message);
+            };
+            server.FileChunkReceived += e => Console.WriteLine("FileChunkReceived {0}/{1}", e.TotalReceivedLength, e.TotalLength);
+            server.FileReceived += e => Console.WriteLine("FileReceived {0} {1}", e.FileName, e.Length);
+            server.ReceiveError += e => Console.WriteLine("ReceiveError " + e.Message);
+            server.SendError += e => Console.WriteLine("SendError " + e.Message);
+
+            server.StartServer(int.Parse(args[1]));
+            if (args.Length >= 4)
+                server.ReceiveFile(args[2], int.Parse(args[3]));
+            Console.ReadLine();
+            server.StopServer();
         }
     }
 }

@@ -400,7 +400,7 @@ namespace SocketLibrary
         private void SocketServer_ClientDisconnected(object sender, System.Net.Sockets.TcpClient e)
         {
             // Advertise event subscribers.
-            ClientClosed(new ClientClosedEventArgs(""));
+            ClientClosed(new ClientClosedEventArgs(e.Client.RemoteEndPoint.ToString()));
         }
 
         /// <summary>
@@ -411,7 +411,7 @@ namespace SocketLibrary
         private void SocketServer_ClientConnected(object sender, System.Net.Sockets.TcpClient e)
         {
             // Advertise event subscribers.
-            ClientConnected(new ClientConnectedEventArgs(""));
+            ClientConnected(new ClientConnectedEventArgs(e.Client.RemoteEndPoint.ToString()));
         }
 
         #endregion
