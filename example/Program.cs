@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using ImageProcessLibrary;
 using Newtonsoft.Json;
 using PrintLibrary;
+using ServiceDiscoveryLibrary;
 using SocketLibrary;
 
 namespace Example
@@ -16,7 +17,8 @@ namespace Example
         private const string Usage =
             "usage: resize IN OUT WIDTH HEIGHT [stretch]\n" +
             "       print FILE PRINTER [PAPER [COPIES [BORDER_JSON [MARGIN_JSON]]]]\n" +
-            "       socket PORT [FILE LENGTH]";
+            "       socket PORT [FILE LENGTH]\n" +
+            "       discover NAME PORT";
 
         public static int Main(string[] args)
         {
@@ -32,6 +34,9 @@ namespace Example
                         return 0;
                     case "socket" when args.Length >= 2:
                         Socket(args);
+                        return 0;
+                    case "discover" when args.Length >= 3:
+                        Discover(args);
                         return 0;
                 }
             }
@@ -92,6 +97,29 @@ namespace Example
                 server.ReceiveFile(args[2], int.Parse(args[3]));
             Console.ReadLine();
             server.StopServer();
+        }
+
+        /// <summary>
+        /// Registers NAME twice: the second registration is refused.
+        /// </summary>
+        private static void Discover(string[] args)
+        {
+            using (var discovery = new ServiceDiscoveryFacade())
+            {
+                discovery.ServiceAdded += e => Console.WriteLine("ServiceAdded {0} {1} {2}", e.Service.Name, e.Service.ServiceType, e.Service.ReplyDomain);
+                discovery.ServiceResolved += e => Console.WriteLine("ServiceResolved {0} {1} {2} {3}:{4}", e.ResolvedService.FullName,
+                    e.ResolvedService.HostName, e.ResolvedService.AddressProtocol, e.ResolvedService.IPAddress, e.ResolvedService.Port);
+                discovery.Listen();
+                discovery.RegisterService(args[1], short.Parse(args[2]));
+                try
+                {
+                    discovery.RegisterService(args[1], short.Parse(args[2]));
+                }
+                catch (ServiceDiscoveryException e)
+                {
+                    Console.WriteLine(e.Message);
+                }
+            }
         }
     }
 }

@@ -124,6 +124,8 @@ namespace ServiceDiscoveryLibrary
                     ServiceType = args.Service.RegType
                 }
             ));
+            args.Service.Resolved += OnServiceResolved;
+            args.Service.Resolve();
         }
 
         private void OnServiceRemoved(object o, ServiceBrowseEventArgs args)
@@ -138,7 +140,7 @@ namespace ServiceDiscoveryLibrary
             ));
         }
 
-        private void OnServiceResolved(object o, ServiceResolvedEventArgs args)
+        private void OnServiceResolved(object o, ArkaneSystems.Arkane.Zeroconf.ServiceResolvedEventArgs args)
         {
             var service = o as IResolvableService;
             // IPAddress keeps only the first entry of the host's address list.
