@@ -1,7 +1,14 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using iMobileDevice;
 using ImageProcessLibrary;
+using MobileDeviceLibrary;
 using Newtonsoft.Json;
 using PrintLibrary;
 using ServiceDiscoveryLibrary;
@@ -18,7 +25,8 @@ namespace Example
             "usage: resize IN OUT WIDTH HEIGHT [stretch]\n" +
             "       print FILE PRINTER [PAPER [COPIES [BORDER_JSON [MARGIN_JSON]]]]\n" +
             "       socket PORT [FILE LENGTH]\n" +
-            "       discover NAME PORT";
+            "       discover NAME PORT\n" +
+            "       device PORT";
 
         public static int Main(string[] args)
         {
@@ -37,6 +45,9 @@ namespace Example
                         return 0;
                     case "discover" when args.Length >= 3:
                         Discover(args);
+                        return 0;
+                    case "device" when args.Length >= 2:
+                        Device(args);
                         return 0;
                 }
             }
@@ -120,6 +131,51 @@ namespace Example
                     Console.WriteLine(e.Message);
                 }
             }
+        }
+
+        /// <summary>
+        /// Plays the phone: listens on the loopback PORT and attaches a device, which the facade
+        /// connects to; messages go both ways and the phone sends a 2500-byte file.
+        /// </summary>
+        private static void Device(string[] args)
+        {
+            const string udid = "00008030-000A1B2C3D4E5F60";
+            var port = ushort.Parse(args[1]);
+            var phone = new TcpListener(IPAddress.Loopback, port);
+            phone.Start();
+
+            var device = MobileDeviceFacade.CreateInstance(port);
+            device.DeviceConnected += e => Console.WriteLine("DeviceConnected " + e.Udid);
+            device.DeviceConnectionError += e => Console.WriteLine("DeviceConnectionError " + e.Message);
+            device.DeviceDisconnected += e => Console.WriteLine("DeviceDisconnected " + e.Udid);
+            device.FileChunkReceived += e => Console.WriteLine("FileChunkReceived {0} {1}/{2}", e.ReceivedLength, e.TotalReceivedLength, e.TotalLength);
+            device.FileReceived += e => Console.WriteLine("FileReceived " + e.Length);
+            device.MessageReceiveError += e => Console.WriteLine("MessageReceiveError " + e.Message);
+            device.MessageSendError += e => Console.WriteLine("MessageSendError " + e.Message);
+
+            AttachedDevices.Attach(udid, "Example iPhone");
+            using (var app = phone.AcceptTcpClient())
+            {
+                var stream = app.GetStream();
+                Console.WriteLine("UDIDs " + string.Join(" ", device.GetDeviceUDIDs()));
+                Console.WriteLine("Name " + device.GetDeviceName(udid));
+
+                device.SendMessage("hello phone");
+                var buffer = new byte[2500];
+                var answer = Encoding.UTF8.GetBytes("phone read: " + Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
+                stream.Write(answer, 0, answer.Length);
+                Console.WriteLine("ReceiveMessage " + device.ReceiveMessage());
+
+                new Random().NextBytes(buffer);
+                stream.Write(buffer, 0, buffer.Length);
+                var fileName = Path.Combine(Path.GetTempPath(), "device-file.bin");
+                device.ReceiveFile(fileName, (uint)buffer.Length);
+                Console.WriteLine("{0} {1} the bytes sent", fileName, File.ReadAllBytes(fileName).SequenceEqual(buffer) ? "holds" : "does not hold");
+
+                AttachedDevices.Attach("00008030-000B2C3D4E5F6071", "Second iPhone");
+                AttachedDevices.Detach(udid);
+            }
+            device.Dispose();
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using SocketLibrary;
 using Xunit;
 
@@ -55,19 +54,6 @@ namespace Tests
             return client;
         }
 
-        private static void Write(TcpClient client, string text)
-        {
-            var bytes = Encoding.UTF8.GetBytes(text);
-            client.GetStream().Write(bytes, 0, bytes.Length);
-        }
-
-        private static string Read(TcpClient client)
-        {
-            var buffer = new byte[64];
-            client.ReceiveTimeout = 10000;
-            return Encoding.UTF8.GetString(buffer, 0, client.GetStream().Read(buffer, 0, buffer.Length));
-        }
-
         [Fact]
         public void StartingTwiceOrStoppingWhenStoppedThrows()
         {
@@ -88,7 +74,7 @@ namespace Tests
             using (var client = Connect())
             {
                 endPoint = client.Client.LocalEndPoint.ToString();
-                Write(client, "hello");
+                Peer.Write(client, "hello");
                 Assert.Equal("message hello", Next());
             }
             Assert.Equal("closed " + endPoint, Next());
@@ -103,8 +89,8 @@ namespace Tests
             {
                 facade.SendMessage("to all");
 
-                Assert.Equal("to all", Read(first));
-                Assert.Equal("to all", Read(second));
+                Assert.Equal("to all", Peer.Read(first));
+                Assert.Equal("to all", Peer.Read(second));
             }
         }
 
@@ -137,7 +123,7 @@ namespace Tests
                 Assert.Equal($"file {fileName} 1000", next);
                 Assert.Equal(bytes, File.ReadAllBytes(fileName));
 
-                Write(client, "text again");
+                Peer.Write(client, "text again");
                 Assert.Equal("message text again", Next());
             }
         }
@@ -151,7 +137,7 @@ namespace Tests
                 facade.ReceiveFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "file"), 10);
                 Assert.StartsWith("receive error ", Next());
 
-                Write(client, "still text");
+                Peer.Write(client, "still text");
                 Assert.Equal("message still text", Next());
             }
         }
