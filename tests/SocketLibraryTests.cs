@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using SocketLibrary;
 using Xunit;
 
@@ -67,6 +68,18 @@ namespace Tests
         }
 
         [Fact]
+        public void StartOnABusyPortThrowsAndStartsOnceItIsFree()
+        {
+            var busy = new TcpListener(IPAddress.Any, port);
+            busy.Start();
+            Assert.Throws<SocketLibrary.SocketException>(() => facade.StartServer(port));
+            busy.Stop();
+
+            facade.StartServer(port);
+            Connect().Close();
+        }
+
+        [Fact]
         public void ClientConnectsSendsTextAndCloses()
         {
             facade.StartServer(port);
@@ -114,7 +127,8 @@ namespace Tests
             {
                 facade.ReceiveFile(fileName, 1000);
                 client.GetStream().Write(bytes, 0, 600);
-                client.GetStream().Write(bytes, 600, 400);
+                var rest = bytes.Skip(600).Concat(Encoding.UTF8.GetBytes("text after")).ToArray();
+                client.GetStream().Write(rest, 0, rest.Length);
 
                 string next, chunk = null;
                 while ((next = Next()).StartsWith("chunk "))
@@ -122,6 +136,7 @@ namespace Tests
                 Assert.Equal("chunk 1000", chunk);
                 Assert.Equal($"file {fileName} 1000", next);
                 Assert.Equal(bytes, File.ReadAllBytes(fileName));
+                Assert.Equal("message text after", Next());
 
                 Peer.Write(client, "text again");
                 Assert.Equal("message text again", Next());

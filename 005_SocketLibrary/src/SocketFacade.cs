@@ -1,6 +1,7 @@
 using SimpleTCP;
 using System;
 using System.IO;
+using System.Text;
 
 namespace SocketLibrary
 {
@@ -132,10 +133,6 @@ namespace SocketLibrary
                     {
                         // Set the file name to receive and initialize the receiver status.
                         receiveLocalFileName = localFileName;
-                        // A nonzero total switches SocketServer_DataReceived into file mode. From
-                        // then on, data from every client is appended to this file.
-                        receiveFileLengthReceived = 0;
-                        receiveFileLengthTotal = fileLength;
 
                         // Create the file and close it.
                         using (FileStream fileStream = new FileStream(receiveLocalFileName, FileMode.Create, FileAccess.Write))
@@ -145,6 +142,12 @@ namespace SocketLibrary
                             fileStream.Flush();
                             fileStream.Close();
                         }
+
+                        // A nonzero total switches SocketServer_DataReceived into file mode. From
+                        // then on, data from every client is appended to this file, which now
+                        // exists, so no early chunk is truncated away.
+                        receiveFileLengthReceived = 0;
+                        receiveFileLengthTotal = fileLength;
                     }
                     catch (Exception e)
                     {
@@ -234,6 +237,8 @@ namespace SocketLibrary
                 }
                 catch (Exception e)
                 {
+                    // The unstarted instance is dropped, so a later StartServer can try again.
+                    socketServer = null;
                     // Library exceptions are rewrapped so that callers only need to catch one
                     // exception type.
                     throw SocketException.FromException(e);
@@ -333,6 +338,7 @@ namespace SocketLibrary
             {
                 // Read the data.
                 byte[] data = e.Data;
+                int length = Math.Min(data.Length, receiveFileLengthTotal - receiveFileLengthReceived);
 
                 // Write the received data and close the file.
                 try
@@ -344,19 +350,19 @@ namespace SocketLibrary
                         // FileMode.Append already positions at the end, and seeking anywhere
                         // earlier would throw.
                         fileStream.Seek(fileStream.Length, SeekOrigin.Begin);
-                        // The whole chunk is written even when it runs past the total. For
-                        // example, with 1000 expected, 800 received and a 300-byte chunk, 1100
-                        // bytes end up on disk.
-                        fileStream.Write(data, 0, data.Length);
+                        // Only the bytes that remain of the total are written. For example, with
+                        // 1000 expected, 800 received and a 300-byte chunk, 200 bytes are written
+                        // and the last 100 are the next text message.
+                        fileStream.Write(data, 0, length);
                         fileStream.Flush();
                         fileStream.Close();
                     }
 
                     // Update the receiver status.
-                    receiveFileLengthReceived += data.Length;
+                    receiveFileLengthReceived += length;
 
                     // Advertise event subscribers.
-                    FileChunkReceived(new FileChunkReceivedEventArgs(data.Length, receiveFileLengthReceived, receiveFileLengthTotal));
+                    FileChunkReceived(new FileChunkReceivedEventArgs(length, receiveFileLengthReceived, receiveFileLengthTotal));
 
                     // Check the file is received entirely.
                     if (receiveFileLengthReceived >= receiveFileLengthTotal)
@@ -375,6 +381,10 @@ namespace SocketLibrary
 
                         // Advertise event subscribers.
                         FileReceived(new FileReceivedEventArgs(localFileName, receivedLength));
+
+                        // Bytes past the end of the file are text again.
+                        if (length < data.Length)
+                            MessageReceived(new MessageReceivedEventArgs(Encoding.UTF8.GetString(data, length, data.Length - length)));
                     }
                 }
                 catch (Exception ex)
