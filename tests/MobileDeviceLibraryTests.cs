@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using iMobileDevice;
 using MobileDeviceLibrary;
 using Xunit;
@@ -11,61 +12,49 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The facade is a process-wide singleton, made once for all the tests on the port where the
-    /// phone listens; its events are kept as text.
+    /// Each test makes the facade, a process-wide singleton, on the port where its phone listens,
+    /// keeps the events as text and starts with the device attached and connected to the phone.
+    /// It ends by detaching every device and disposing the facade.
     /// </summary>
-    public class MobileDeviceFixture
-    {
-        public readonly TcpListener Phone = new TcpListener(IPAddress.Loopback, 0);
-        public readonly List<string> Events = new List<string>();
-        public readonly MobileDeviceFacade Facade;
-
-        public MobileDeviceFixture()
-        {
-            Phone.Start();
-            Facade = MobileDeviceFacade.CreateInstance((ushort)((IPEndPoint)Phone.LocalEndpoint).Port);
-            Facade.DeviceConnected += e => Events.Add("connected " + e.Udid);
-            Facade.DeviceConnectionError += e => Events.Add("connection error " + e.Message);
-            Facade.DeviceDisconnected += e => Events.Add("disconnected " + e.Udid);
-            Facade.FileChunkReceived += e => Events.Add("chunk " + e.ReceivedLength);
-            Facade.FileReceived += e => Events.Add("file " + e.Length);
-            Facade.MessageReceiveError += e => Events.Add("receive error " + e.Message);
-        }
-    }
-
-    /// <summary>
-    /// Each test starts with the device attached and connected to its phone peer, and ends by
-    /// detaching every device.
-    /// </summary>
-    public class MobileDeviceLibraryTests : IClassFixture<MobileDeviceFixture>, IDisposable
+    public class MobileDeviceLibraryTests : IDisposable
     {
         private const string Udid = "first-udid";
         private const string SecondUdid = "second-udid";
 
-        private readonly MobileDeviceFixture fixture;
+        private readonly TcpListener phoneListener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly List<string> events = new List<string>();
         private readonly MobileDeviceFacade facade;
         private readonly TcpClient phone;
 
-        public MobileDeviceLibraryTests(MobileDeviceFixture fixture)
+        public MobileDeviceLibraryTests()
         {
-            this.fixture = fixture;
-            facade = fixture.Facade;
-            fixture.Events.Clear();
+            phoneListener.Start();
+            facade = MobileDeviceFacade.CreateInstance(Port);
+            facade.DeviceConnected += e => events.Add("connected " + e.Udid);
+            facade.DeviceConnectionError += e => events.Add("connection error " + e.Message);
+            facade.DeviceDisconnected += e => events.Add("disconnected " + e.Udid);
+            facade.FileChunkReceived += e => events.Add("chunk " + e.ReceivedLength);
+            facade.FileReceived += e => events.Add("file " + e.Length);
+            facade.MessageReceiveError += e => events.Add("receive error " + e.Message);
             AttachedDevices.Attach(Udid, "First iPhone");
-            phone = fixture.Phone.AcceptTcpClient();
+            phone = phoneListener.AcceptTcpClient();
         }
+
+        private ushort Port => (ushort)((IPEndPoint)phoneListener.LocalEndpoint).Port;
 
         public void Dispose()
         {
             AttachedDevices.Detach(SecondUdid);
             AttachedDevices.Detach(Udid);
             phone.Close();
+            facade.Dispose();
+            phoneListener.Stop();
         }
 
         [Fact]
         public void AttachedDeviceIsConnected()
         {
-            Assert.Equal(new[] { "connected " + Udid }, fixture.Events);
+            Assert.Equal(new[] { "connected " + Udid }, events);
             Assert.True(facade.IsConnected());
         }
 
@@ -96,12 +85,25 @@ namespace Tests
         }
 
         [Fact]
-        public void ReceiveMessageFromAClosedPhoneIsAnErrorAndEmpty()
+        public void NoAttachedDeviceListsNoUdids()
         {
+            AttachedDevices.Detach(Udid);
+
+            Assert.Empty(facade.GetDeviceUDIDs());
+        }
+
+        [Fact]
+        public void PhoneThatClosesIsAReceiveErrorForFilesAndMessages()
+        {
+            phone.GetStream().Write(new byte[1000], 0, 1000);
             phone.Close();
 
+            Assert.True(Task.Run(() => facade.ReceiveFile(Path.GetTempFileName(), 2500)).Wait(10000), "ReceiveFile did not return");
+            Assert.StartsWith("receive error Could not receive: ", events.Last());
+            Assert.DoesNotContain(events, e => e.StartsWith("file "));
+
             Assert.Equal("", facade.ReceiveMessage());
-            Assert.StartsWith("receive error Could not receive: ", fixture.Events.Last());
+            Assert.StartsWith("receive error Could not receive: ", events.Last());
         }
 
         [Fact]
@@ -110,14 +112,16 @@ namespace Tests
             var bytes = Enumerable.Range(0, 2500).Select(i => (byte)i).ToArray();
             var fileName = Path.GetTempFileName();
             phone.GetStream().Write(bytes, 0, bytes.Length);
+            Peer.Write(phone, "after");
 
             facade.ReceiveFile(fileName, 2500);
 
-            var chunks = fixture.Events.Where(e => e.StartsWith("chunk ")).Select(e => int.Parse(e.Substring(6))).ToList();
+            var chunks = events.Where(e => e.StartsWith("chunk ")).Select(e => int.Parse(e.Substring(6))).ToList();
             Assert.All(chunks, length => Assert.InRange(length, 1, 1024));
             Assert.Equal(2500, chunks.Sum());
-            Assert.Equal("file 2500", fixture.Events.Last());
+            Assert.Equal("file 2500", events.Last());
             Assert.Equal(bytes, File.ReadAllBytes(fileName));
+            Assert.Equal("after", facade.ReceiveMessage());
         }
 
         [Fact]
@@ -125,7 +129,18 @@ namespace Tests
         {
             facade.Connect(Udid);
 
-            Assert.Equal("connection error Already connected.", fixture.Events.Last());
+            Assert.Equal("connection error Already connected.", events.Last());
+        }
+
+        [Fact]
+        public void RefusedPortIsAnErrorForEachAttemptAndLeavesNoConnection()
+        {
+            facade.Disconnect();
+            phoneListener.Stop();
+
+            Assert.True(Task.Run(() => facade.Connect(Udid)).Wait(10000), "Connect did not return");
+            Assert.Equal(Enumerable.Repeat("connection error ConnectionRefused", 3), events.Skip(1));
+            Assert.False(facade.IsConnected());
         }
 
         [Fact]
@@ -136,7 +151,7 @@ namespace Tests
             Assert.Equal("", Peer.Read(phone));
 
             facade.Connect(Udid);
-            using (var again = fixture.Phone.AcceptTcpClient())
+            using (var again = phoneListener.AcceptTcpClient())
             {
                 facade.SendMessage("again");
                 Assert.Equal("again", Peer.Read(again));
@@ -148,7 +163,7 @@ namespace Tests
         {
             AttachedDevices.Detach(Udid);
 
-            Assert.Equal("disconnected " + Udid, fixture.Events.Last());
+            Assert.Equal("disconnected " + Udid, events.Last());
             Assert.False(facade.IsConnected());
             Assert.Equal("Not connected.", Assert.Throws<MobileDeviceException>(() => facade.SendMessage("lost")).Message);
         }
@@ -164,6 +179,17 @@ namespace Tests
         {
             var exception = Assert.Throws<MobileDeviceException>(() => MobileDeviceFacade.CreateInstance(1));
             Assert.Equal("An instance already exists.", exception.Message);
+        }
+
+        [Fact]
+        public void DisposedFacadeHearsNoMoreDevicesAndANewOneConnectsToTheAttached()
+        {
+            facade.Dispose();
+            AttachedDevices.Attach(SecondUdid, "Second iPhone");
+
+            Assert.Equal(new[] { "connected " + Udid }, events);
+            using (var again = MobileDeviceFacade.CreateInstance(Port))
+                Assert.True(again.IsConnected());
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.IO;
 using System.Text;
+using System.Threading;
 using iMobileDevice;
 using iMobileDevice.iDevice;
 using iMobileDevice.Lockdown;
@@ -39,6 +40,8 @@ namespace MobileDeviceLibrary
 
         // Constants
 
+        private const int ConnectAttempts = 3;
+        private const int ConnectRetryDelay = 1000;
         private const string ErrorConnectionDoesNotExist = "Not connected.";
         private const string ErrorConnectionExists = "Already connected.";
         private const string ErrorInstanceDoesNotExist = "An instance does not exist.";
@@ -70,8 +73,7 @@ namespace MobileDeviceLibrary
         /// </summary>
         ~MobileDeviceFacade()
         {
-            // Closing the connection is the only work done on either path, so finalization does
-            // the same as Dispose.
+            // Both paths do the same work, so finalization does the same as Dispose.
             Dispose(false);
         }
 
@@ -162,18 +164,24 @@ namespace MobileDeviceLibrary
             {
                 try
                 {
+                    deviceHandle?.Dispose();
                     deviceApi.idevice_new(out deviceHandle, udid).ThrowOnError();
                     iDeviceError error;
-                    // Repeats until idevice_connect succeeds and raises DeviceConnectionError once
-                    // for each failed attempt.
+                    int attempts = 0;
+                    // Tries ConnectAttempts times, ConnectRetryDelay milliseconds apart, and raises
+                    // DeviceConnectionError once for each failed attempt.
                     do
                     {
                         error = deviceApi.idevice_connect(deviceHandle, port, out connection);
                         if (error != iDeviceError.Success)
                         {
                             DeviceConnectionError(new DeviceConnectionErrorEventArgs(error.ToString()));
+                            if (++attempts < ConnectAttempts)
+                                Thread.Sleep(ConnectRetryDelay);
                         }
-                    } while (error != iDeviceError.Success);
+                    } while (error != iDeviceError.Success && attempts < ConnectAttempts);
+                    if (error != iDeviceError.Success)
+                        connection = null;
                 }
                 catch (Exception e)
                 {
@@ -208,11 +216,13 @@ namespace MobileDeviceLibrary
                     instance.deviceApi = LibiMobileDevice.Instance.iDevice;
                     instance.lockdownApi = LibiMobileDevice.Instance.Lockdown;
                     instance.deviceApi.idevice_set_debug_level(2);
+                    // The port is set before subscribing, because a device already attached is
+                    // connected from the first event.
+                    instance.port = port;
                     // The delegate is stored before subscribing so that native code never holds a
                     // delegate only it references.
                     instance.eventCallback = new iDeviceEventCallBack(instance.EventCallback);
                     instance.deviceApi.idevice_event_subscribe(instance.eventCallback, IntPtr.Zero);
-                    instance.port = port;
                 }
                 catch (Exception e)
                 {
@@ -252,7 +262,7 @@ namespace MobileDeviceLibrary
             {
                 // On failure the native exception is wrapped, so callers only need to catch
                 // MobileDeviceException.
-                if ((deviceApi.idevice_get_device_list(out udidsList, ref count) != iDeviceError.NoDevice) &&
+                if ((deviceApi.idevice_get_device_list(out udidsList, ref count) == iDeviceError.NoDevice) ||
                     (count == 0))
                 {
                     return new string[0];
@@ -338,16 +348,17 @@ namespace MobileDeviceLibrary
                 // FileMode.Create truncates any existing file at this path.
                 using (FileStream fileStream = new FileStream(localFileName, FileMode.Create, FileAccess.Write))
                 {
-                    // The body runs at least once, so even a zero-length request performs one
-                    // receive.
-                    do
+                    // A zero-length request performs no receive and leaves an empty file.
+                    while (totalReceivedLength < fileLength)
                     {
-                        iDeviceError error = deviceApi.idevice_connection_receive(connection, buffer, MaximumLengthMessage, ref receivedLength);
-                        // A failed receive is reported but does not stop the loop; only the byte
-                        // count decides when it ends.
+                        // No more than the rest of the file is asked for, so what the device sends
+                        // after it is left for the next receive.
+                        iDeviceError error = deviceApi.idevice_connection_receive(connection, buffer, Math.Min(MaximumLengthMessage, fileLength - totalReceivedLength), ref receivedLength);
+                        // A failed receive is reported and ends the receive without FileReceived.
                         if (error != (iDeviceError.Success))
                         {
                             MessageReceiveError(new MessageReceiveErrorEventArgs(string.Format(ErrorReceive, error.ToString())));
+                            return;
                         }
                         // Only bytes actually received are written and counted. A receive that
                         // returns nothing raises no chunk event.
@@ -355,14 +366,13 @@ namespace MobileDeviceLibrary
                         {
                             fileStream.Write(buffer, 0, (int)receivedLength);
                             totalReceivedLength += (uint)receivedLength;
-                            // Example for fileLength 2500: totals of 1024, 2048 and 3072 are
-                            // reported, and the loop ends at 3072 because the device sent a full
-                            // final chunk.
+                            // Example for fileLength 2500: totals of 1024, 2048 and 2500 are
+                            // reported.
                             FileChunkReceived(new FileChunkReceivedEventArgs(receivedLength, totalReceivedLength, fileLength));
                         }
-                    } while (totalReceivedLength < fileLength);
-                    // Raised only after the loop completes without an exception, and carries the
-                    // received total rather than the requested one.
+                    }
+                    // Raised only after the loop completes without an error, when the received
+                    // total is the requested length.
                     FileReceived(new FileReceivedEventArgs(totalReceivedLength));
                 }
             }
@@ -451,6 +461,9 @@ namespace MobileDeviceLibrary
                 // Exceptions are swallowed here because this also runs from the finalizer, where a
                 // throw would end the process.
                 CloseConnection();
+                // No more device events come, and a new instance may be created.
+                deviceApi.idevice_event_unsubscribe();
+                instance = null;
             }
             catch (Exception) { }
         }
@@ -481,6 +494,11 @@ namespace MobileDeviceLibrary
                 {
                     throw MobileDeviceException.FromException(e);
                 }
+            }
+            if (deviceHandle != null)
+            {
+                deviceHandle.Dispose();
+                deviceHandle = null;
             }
         }
 

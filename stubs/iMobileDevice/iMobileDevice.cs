@@ -70,6 +70,11 @@ namespace iMobileDevice
                 Raise(iDeviceEventType.DeviceAdd, udid);
         }
 
+        internal static void Unsubscribe()
+        {
+            callback = null;
+        }
+
         internal static string[] Udids()
         {
             lock (names)
@@ -169,6 +174,8 @@ namespace iMobileDevice.iDevice
 
         iDeviceError idevice_event_subscribe(iDeviceEventCallBack callback, IntPtr userData);
 
+        iDeviceError idevice_event_unsubscribe();
+
         iDeviceError idevice_new(out iDeviceHandle device, string udid);
 
         iDeviceError idevice_connect(iDeviceHandle device, ushort port, out iDeviceConnectionHandle connection);
@@ -189,6 +196,12 @@ namespace iMobileDevice.iDevice
         public iDeviceError idevice_event_subscribe(iDeviceEventCallBack callback, IntPtr userData)
         {
             AttachedDevices.Subscribe(callback, userData);
+            return iDeviceError.Success;
+        }
+
+        public iDeviceError idevice_event_unsubscribe()
+        {
+            AttachedDevices.Unsubscribe();
             return iDeviceError.Success;
         }
 
@@ -215,11 +228,15 @@ namespace iMobileDevice.iDevice
             return iDeviceError.Success;
         }
 
+        /// <summary>
+        /// With no device attached there is no list, and the answer is NoDevice.
+        /// </summary>
         public iDeviceError idevice_get_device_list(out ReadOnlyCollection<string> devices, ref int count)
         {
-            devices = new ReadOnlyCollection<string>(AttachedDevices.Udids());
-            count = devices.Count;
-            return iDeviceError.Success;
+            var udids = AttachedDevices.Udids();
+            devices = udids.Length == 0 ? null : new ReadOnlyCollection<string>(udids);
+            count = udids.Length;
+            return udids.Length == 0 ? iDeviceError.NoDevice : iDeviceError.Success;
         }
 
         /// <summary>
