@@ -50,8 +50,8 @@ namespace PrintLibrary
 						else
 						{
 							var _margins = margin.ToMargins();
-							// Only left and top margins shift the page; right and bottom are
-							// subtracted from the draw position instead.
+							// Only left and top margins shift the page; right and bottom shrink the
+							// drawn area instead.
 							_margins.Right = 0;
 							_margins.Bottom = 0;
 							printDocument.DefaultPageSettings.Margins = _margins;
@@ -97,6 +97,13 @@ namespace PrintLibrary
 			if (image.Width > image.Height)
 				image.RotateFlip(RotateFlipType.Rotate90FlipNone);
 
+			// The origin is already at the left and top margins, and all four margins shrink the area.
+			if (margin != null)
+			{
+				printableArea.Width -= margin.Left + margin.Right;
+				printableArea.Height -= margin.Top + margin.Bottom;
+			}
+
 			// Scaling a side by area/side gives the area size, e.g. 800 * (600 / 800) = 600.
 			float imageWidth = image.Width * (printableArea.Width / image.Width);
 			float imageHeight = image.Height * (printableArea.Height / image.Height);
@@ -116,8 +123,6 @@ namespace PrintLibrary
 				if (y < 0)
 					y = 0;
 
-				graphics.DrawImage(image, x - (margin == null? 0 : margin.Right), y - (margin == null ? 0 : margin.Bottom), newImage.Width, newImage.Height);
-
 				if(border!=null)
 				using (var pen = new Pen(Color.FromArgb(border.Red, border.Green, border.Blue), border.Width))
 				{
@@ -128,6 +133,9 @@ namespace PrintLibrary
 					x += border.Width;
 					y += border.Width;
 				}
+
+				// Drawn inside the border, which the offset above leaves clear.
+				graphics.DrawImage(image, x, y, newImage.Width, newImage.Height);
 			}
 		}
 

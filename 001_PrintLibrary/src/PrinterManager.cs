@@ -16,8 +16,9 @@ namespace PrintLibrary
         {
             try
             {
-                // Asks for administrative access; any failure here surfaces as PrinterException.
-                printServer = new PrintServer(PrintSystemDesiredAccess.AdministrateServer);
+                // Asks for the default access, which lists and reads queues without
+                // administrative rights; any failure here surfaces as PrinterException.
+                printServer = new PrintServer();
             }
             catch (System.Exception e)
             {
@@ -46,7 +47,9 @@ namespace PrintLibrary
         {
             try
             {
-                var result = printServer.GetPrintQueues().Select(queue => queue.FullName).ToArray();
+                string[] result;
+                using (var queues = printServer.GetPrintQueues())
+                    result = queues.Select(queue => { using (queue) return queue.FullName; }).ToArray();
                 var defaultPrinterSettings = new PrinterSettings();
 
                 // The default printer's name gets a trailing "*", e.g. "Office" becomes "Office*";
