@@ -42,6 +42,15 @@ namespace Tests
 
         private ushort Port => (ushort)((IPEndPoint)phoneListener.LocalEndpoint).Port;
 
+        /// <summary>
+        /// Fails when the action does not return within ten seconds.
+        /// </summary>
+        private static async Task Returns(Action action)
+        {
+            var run = Task.Run(action);
+            Assert.Same(run, await Task.WhenAny(run, Task.Delay(10000)));
+        }
+
         public void Dispose()
         {
             AttachedDevices.Detach(SecondUdid);
@@ -93,12 +102,12 @@ namespace Tests
         }
 
         [Fact]
-        public void PhoneThatClosesIsAReceiveErrorForFilesAndMessages()
+        public async Task PhoneThatClosesIsAReceiveErrorForFilesAndMessages()
         {
             phone.GetStream().Write(new byte[1000], 0, 1000);
             phone.Close();
 
-            Assert.True(Task.Run(() => facade.ReceiveFile(Path.GetTempFileName(), 2500)).Wait(10000), "ReceiveFile did not return");
+            await Returns(() => facade.ReceiveFile(Path.GetTempFileName(), 2500));
             Assert.StartsWith("receive error Could not receive: ", events.Last());
             Assert.DoesNotContain(events, e => e.StartsWith("file "));
 
@@ -133,12 +142,12 @@ namespace Tests
         }
 
         [Fact]
-        public void RefusedPortIsAnErrorForEachAttemptAndLeavesNoConnection()
+        public async Task RefusedPortIsAnErrorForEachAttemptAndLeavesNoConnection()
         {
             facade.Disconnect();
             phoneListener.Stop();
 
-            Assert.True(Task.Run(() => facade.Connect(Udid)).Wait(10000), "Connect did not return");
+            await Returns(() => facade.Connect(Udid));
             Assert.Equal(Enumerable.Repeat("connection error ConnectionRefused", 3), events.Skip(1));
             Assert.False(facade.IsConnected());
         }
