@@ -22,7 +22,7 @@ namespace MobileDeviceLibrary
             ReceivedLength = receivedLength;
             TotalReceivedLength = totalReceivedLength;
             // TotalLength is the expected length passed by the caller, not a measured one.
-            // TotalReceivedLength can exceed it: a 2000-byte request ends at 2048.
+            // TotalReceivedLength stops at it: a 2000-byte request ends at 2000.
             TotalLength = totalLength;
         }
 

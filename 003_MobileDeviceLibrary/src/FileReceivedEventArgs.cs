@@ -14,8 +14,8 @@ namespace MobileDeviceLibrary
         /// <param name="length">Length in bytes of the received file.</param>
         public FileReceivedEventArgs(uint length)
         {
-            // Holds the bytes actually received. This can exceed the requested length when the
-            // last chunk overshoots it.
+            // Holds the bytes actually received, which is the requested length, because the last
+            // receive asks only for what remains.
             Length = length;
         }
 

@@ -17,7 +17,7 @@ namespace SocketLibrary
         {
             // ReceivedLength is this chunk alone. TotalReceivedLength already includes it. For a
             // 1000-byte file received as 600 then 500 bytes, the values are (600, 600, 1000) then
-            // (500, 1100, 1000).
+            // (400, 1000, 1000).
             ReceivedLength = receivedLength;
             TotalReceivedLength = totalReceivedLength;
             TotalLength = totalLength;

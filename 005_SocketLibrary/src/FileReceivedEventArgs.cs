@@ -15,7 +15,7 @@ namespace SocketLibrary
         public FileReceivedEventArgs(string fileName, int length)
         {
             // FileName is the local path written to disk. Length is the byte count actually
-            // appended, which is at least the requested length.
+            // appended, which is the requested length.
             FileName = fileName;
             Length = length;
         }
