@@ -49,12 +49,12 @@ namespace PrintLibrary
 							printDocument.DefaultPageSettings.Margins = MarginsDefaultDocument;
 						else
 						{
-							var _margins = margin.ToMargins();
+							var margins = margin.ToMargins();
 							// Only left and top margins shift the page; right and bottom shrink the
 							// drawn area instead.
-							_margins.Right = 0;
-							_margins.Bottom = 0;
-							printDocument.DefaultPageSettings.Margins = _margins;
+							margins.Right = 0;
+							margins.Bottom = 0;
+							printDocument.DefaultPageSettings.Margins = margins;
 						}
 					}
 

@@ -365,7 +365,7 @@ namespace MobileDeviceLibrary
                         if (receivedLength > 0)
                         {
                             fileStream.Write(buffer, 0, (int)receivedLength);
-                            totalReceivedLength += (uint)receivedLength;
+                            totalReceivedLength += receivedLength;
                             // Example for fileLength 2500: totals of 1024, 2048 and 2500 are
                             // reported.
                             FileChunkReceived(new FileChunkReceivedEventArgs(receivedLength, totalReceivedLength, fileLength));
@@ -431,7 +431,7 @@ namespace MobileDeviceLibrary
         /// <param name="message">The message.</param>
         public void SendMessage(string message)
         {
-            uint sendedLength = 0;
+            uint sentLength = 0;
 
             // Only a missing connection throws; send failures are reported through
             // MessageSendError.
@@ -440,7 +440,7 @@ namespace MobileDeviceLibrary
             {
                 // Encoded as ASCII, so characters outside that range are replaced before sending.
                 byte[] data = Encoding.ASCII.GetBytes(message);
-                iDeviceError error = deviceApi.idevice_connection_send(connection, data, (uint)data.Length, ref sendedLength);
+                iDeviceError error = deviceApi.idevice_connection_send(connection, data, (uint)data.Length, ref sentLength);
                 if (error != (iDeviceError.Success))
                 {
                     MessageSendError(new MessageSendErrorEventArgs(string.Format(ErrorSend, error.ToString())));

@@ -13,8 +13,8 @@ namespace ImageProcessLibrary
 
             if (preserveAspectRatio)
             {
-                float widthRatio = (float)width / (float)originalWidth;
-                float heightRatio = (float)height / (float)originalHeight;
+                float widthRatio = (float)width / originalWidth;
+                float heightRatio = (float)height / originalHeight;
                 // The smaller ratio keeps both sides inside the box. For example, 800x600 into
                 // 400x400 gives ratios 0.5 and 0.667, so scale 0.5 yields 400x300.
                 float scale = heightRatio < widthRatio ? heightRatio : widthRatio;
